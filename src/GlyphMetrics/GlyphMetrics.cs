@@ -95,8 +95,6 @@ namespace GlyphMetrics
             transform.eM21.value = 0;
             transform.eM22.value = 1;
 
-            int rc;
-           
 			using (Bitmap b = new Bitmap(1,1))
 			{
 			b.SetResolution(dpix, dpiy);
@@ -107,7 +105,7 @@ namespace GlyphMetrics
                     hdc = g.GetHdc();
                     f = font.ToHfont();
                     old = SelectObject(hdc, f);
-					rc = (int)GetGlyphOutline(hdc, (uint)c, 0x0002 , out mets, 0, System.IntPtr.Zero, ref transform);
+					GetGlyphOutline(hdc, c, 0x0002 , out mets, 0, System.IntPtr.Zero, ref transform);
                 }
                 finally
                 {
@@ -148,7 +146,7 @@ namespace GlyphMetrics
                     hdc = g.GetHdc();
                     hFont = font.ToHfont();
                     pFont = SelectObject(hdc, hFont);
-                    int rc = (int)GetGlyphOutline(hdc, (uint)c, 0x0002, out mets, 0, System.IntPtr.Zero, ref transform);
+                    GetGlyphOutline(hdc, c, 0x0002, out mets, 0, System.IntPtr.Zero, ref transform);
                 }
                 finally
                 {
@@ -187,7 +185,7 @@ namespace GlyphMetrics
                     hdc = g.GetHdc();
                     hFont = font.ToHfont();
                     pFont = SelectObject(hdc, hFont);
-                    int rc = (int)GetGlyphOutline(hdc, (uint)c, 0x0002, out mets, 0, System.IntPtr.Zero, ref transform);
+                    GetGlyphOutline(hdc, c, 0x0002, out mets, 0, System.IntPtr.Zero, ref transform);
                 }
                 finally
                 {
